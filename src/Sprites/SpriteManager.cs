@@ -149,7 +149,7 @@ namespace MathPanic.Sprites
                 int startY = 30 + gameOffsetY;
                 livesList.Add(
                     new AutomatedSprite(
-                        Game.Content.Load<Texture2D>("images\\spaceship"),
+                        Game.Content.Load<Texture2D>("Images\\spaceship"),
                         new Vector2(startX, startY),
                         new Point(126, 140),
                         10,
@@ -649,7 +649,7 @@ namespace MathPanic.Sprites
                 {
                     if(player.IsSlowerSpeed() == false && cLevel.ShowSlowdowns)
                     { 
-                        spriteList.Add(new ChasingSprite(Game.Content.Load<Texture2D>("images\\slowdown"),
+                        spriteList.Add(new ChasingSprite(Game.Content.Load<Texture2D>("Images\\slowdown"),
                             position, new Point(74, 75), 10, new Point(0, 0),
                             new Point(5, 2), speed, "slowdown", this,
                             chasingSpritePointValue));
@@ -662,7 +662,7 @@ namespace MathPanic.Sprites
                 {
                     if (player.IsNormalScale() == true && cLevel.ShowShrinkers)
                     {
-                        spriteList.Add(new ChasingSprite(Game.Content.Load<Texture2D>("images\\shrinkSprites"),
+                        spriteList.Add(new ChasingSprite(Game.Content.Load<Texture2D>("Images\\shrinkSprites"),
                             position, new Point(106, 109), 10, new Point(0, 0),
                             new Point(3, 1), speed, "shrinking", this,
                             chasingSpritePointValue));
@@ -679,7 +679,7 @@ namespace MathPanic.Sprites
                     // is under MaxLevelForLives; otherwise the helper slot goes to superspeed.
                     if (((Game1)Game).NumberLivesRemaining <= 1 && cLevel.LevelNumber < MaxLevelForLives)
                     {
-                        spriteList.Add(new EvadingSprite(Game.Content.Load<Texture2D>("images\\extraLife"),
+                        spriteList.Add(new EvadingSprite(Game.Content.Load<Texture2D>("Images\\extraLife"),
                                                 position, new Point(fallingGuyWidth, 109), 10, new Point(0, 0),
                                                 new Point(1, 1), speed, 
                                                 "extra", this, 0.75f, 150, evadingSpritePointValue));
@@ -689,7 +689,7 @@ namespace MathPanic.Sprites
                         // if we are at maximum speed, don't show these guys
                         if (player.IsFasterSpeed() == false && cLevel.ShowSuperspeeds)
                         {
-                            spriteList.Add(new EvadingSprite(Game.Content.Load<Texture2D>("images\\lightningSprites"),
+                            spriteList.Add(new EvadingSprite(Game.Content.Load<Texture2D>("Images\\lightningSprites"),
                                                                 position, new Point(fallingGuyWidth, 109), 10, new Point(0, 0),
                                                                 new Point(4, 1), speed, "superspeed",
                                                                 this, 0.75f, 150, evadingSpritePointValue));
@@ -749,7 +749,7 @@ namespace MathPanic.Sprites
                             newAnswer = randomMaker.Next(minAnswer, maxAnswer);
                         }
 
-                        spriteList.Add(new FallingSprite(Game.Content.Load<Texture2D>("images\\guySpriteSheet"),
+                        spriteList.Add(new FallingSprite(Game.Content.Load<Texture2D>("Images\\guySpriteSheet"),
                                             position, new Point(fallingGuyWidth, fallingGuyHeight), 10, new Point(0, 0),
                                             new Point(4, 1), speed, MaxLevels, "yow", 
                                             automatedSpritePointValue, newAnswer) { GridPosition = randomLane} );
