@@ -157,6 +157,7 @@ namespace MathPanic
             // Runs before the audio is built. On the first call trackCue is still null. Setting
             // lives to 5 does not trigger game over.
             resetValues();
+            GameControl.InitHighScores();
 
             base.Initialize();
 
@@ -513,6 +514,7 @@ namespace MathPanic
                 {
                     // Game over! Change state
                     currentGameState = GameState.GameOver;
+                    GameControl.SaveHighScore(Environment.UserName, currentScore, currentLevel);
                     // Stops the sprite manager updating and drawing once the round is lost.
                     spriteManager.Enabled = false;
                     spriteManager.Visible = false; // turn everything off

@@ -166,6 +166,7 @@ namespace MathPanic.Sprites
             GamePadState currentGpState = GamePad.GetState(GameControl.ControllingPlayer);
             KeyboardState currentKeyboardState = Keyboard.GetState();
             checkPauseKey(currentKeyboardState, currentGpState);
+            checkPauseGuide();
 
             if (!paused)
             {
