@@ -44,6 +44,7 @@ namespace MathPanic
         int currentScore = 0;
         int currentLevel = 1;
         GameState currentGameState = GameState.Start;
+        bool startKeyDown = false; // Enter or A held on the start screen's last frame
         int numberLivesRemaining = 5; // lives remaining until game over
 
         #region UI methods
@@ -145,7 +146,9 @@ namespace MathPanic
         protected override void Initialize()
         {
 
-            // Initialize the SpriteManager and add it to the Component collection
+            // Initialize the SpriteManager and add it to the Component collection, in place of the
+            // one a replay leaves behind
+            Components.Remove(spriteManager);
             spriteManager = new SpriteManager(this);
             // Registered as a component but kept disabled and hidden, so it neither updates nor
             // draws until Start is left.
@@ -160,6 +163,14 @@ namespace MathPanic
             GameControl.InitHighScores();
 
             base.Initialize();
+
+            // A replay builds the audio again, so the previous engine and banks are released first.
+            if (audioEngine != null)
+            {
+                soundBank.Dispose();
+                waveBank.Dispose();
+                audioEngine.Dispose();
+            }
 
             // Audio paths are relative to the working directory.
             audioEngine = new AudioEngine("Content\\Audio\\GameAudio.xgs");
@@ -236,9 +247,11 @@ namespace MathPanic
                             GameControl.ControllingPlayer = player;
                         }
                     }
-                    // start game if player presses A
-                    if ((Keyboard.GetState().IsKeyDown(Keys.Enter) == true) ||
-                        (GamePad.GetState(GameControl.ControllingPlayer).Buttons.A == ButtonState.Pressed))
+                    // start game if player presses A; a key held since the start screen was last
+                    // seen, or since the previous frame, must be released first
+                    bool startPressed = (Keyboard.GetState().IsKeyDown(Keys.Enter) == true) ||
+                        (GamePad.GetState(GameControl.ControllingPlayer).Buttons.A == ButtonState.Pressed);
+                    if (startPressed && !startKeyDown)
                     {
                         // Enabling the sprite manager is what actually starts gameplay.
                         currentGameState = GameState.InGame;
@@ -249,6 +262,7 @@ namespace MathPanic
                     {
                         this.Exit();
                     }
+                    startKeyDown = startPressed;
                     break;
                 // Nothing to do here; the sprite manager runs the round and lives reaching zero
                 // flips the state.

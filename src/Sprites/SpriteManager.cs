@@ -769,7 +769,7 @@ namespace MathPanic.Sprites
         /// <summary>
         /// Every nextSpawnTimeChange ms the spawn window shrinks, first by MaxLevels (100) ms a
         /// step and by 10 ms a step once the maximum is 1000 or below; it stops once the maximum
-        /// reaches 500.
+        /// reaches 500. The minimum stops at 0, so no spawn delay is negative.
         /// </summary>
         protected void AdjustSpawnTimes(GameTime gameTime) 
         {
@@ -786,12 +786,12 @@ namespace MathPanic.Sprites
                     if(enemySpawnMaxMilliseconds > 1000) 
                     {
                         enemySpawnMaxMilliseconds -= MaxLevels;
-                        enemySpawnMinMilliseconds -= MaxLevels;
+                        enemySpawnMinMilliseconds = Math.Max(0, enemySpawnMinMilliseconds - MaxLevels);
                     }
                     else
                     {
                         enemySpawnMaxMilliseconds -= 10;
-                        enemySpawnMinMilliseconds -= 10;
+                        enemySpawnMinMilliseconds = Math.Max(0, enemySpawnMinMilliseconds - 10);
                     }
                 }
             }

@@ -204,10 +204,15 @@ namespace MathPanic.Tests
                 driver.Frames(1, 500);
                 Assert.Equal(2, driver.Game.CurrentLevel);
                 Assert.Contains("levelup", driver.PlayingCues);
-                driver.Frames(60, 500);
+                driver.Frames(59, 500);
+                // No spawn on the frame the level rises, which could take the slowdown ratio back.
+                GameDriver.Set(driver.Sprites, "nextSpawnTime", 1000);
+                driver.Frames(1, 500);
                 Assert.Equal(3, driver.Game.CurrentLevel);
                 Assert.Equal(4, level.GuyMaxSpeed);
                 Assert.True(level.ShowSlowdowns);
+                // The spawn window has shrunk for a minute, but no spawn delay is below zero.
+                Assert.Equal(0, (int)GameDriver.Get(driver.Sprites, "enemySpawnMinMilliseconds"));
 
                 // One past the highest operation case that may be drawn: subtraction from level 3,
                 // negative subtraction from 7, multiplication from 11, division from 15.
@@ -275,7 +280,11 @@ namespace MathPanic.Tests
                 Assert.Equal(System.Environment.UserName, list.PlayerName[0]);
                 Assert.Equal(10, list.Score[0]);
 
-                driver.Press(Keys.Enter);
+                // Enter still held on the next frame leaves the start screen up.
+                GameDriver.Keys.Add(Keys.Enter);
+                driver.Frames(2);
+                GameDriver.Keys.Clear();
+                driver.Frames(1);
                 Assert.Equal("Start", driver.State);
                 Assert.Equal(0, driver.Game.CurrentScore);
                 Assert.Equal(1, driver.Game.CurrentLevel);
