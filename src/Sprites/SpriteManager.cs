@@ -525,8 +525,8 @@ namespace MathPanic.Sprites
                 if (s is FallingSprite)
                 {
                     ansVal = ((FallingSprite)s).Answer;
-                    Vector2 socrOffset = new Vector2(s.GetPosition.X + 35, s.GetPosition.Y + 55);
-                    spriteBatch.DrawString(scoreFont, "" + ansVal, socrOffset, Color.DarkBlue,
+                    Vector2 answerOffset = new Vector2(s.GetPosition.X + 35, s.GetPosition.Y + 55);
+                    spriteBatch.DrawString(scoreFont, "" + ansVal, answerOffset, Color.DarkBlue,
                         0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);
                     // SpriteIndex is refreshed only while drawing, so UpdateSprites depends on the
                     // index from the last frame drawn.
@@ -712,7 +712,7 @@ namespace MathPanic.Sprites
                         position = new Vector2(gridOffset, -sSize.Y);
                         speed = new Vector2(0, ((Game1)Game).rnd.Next(enemyMinSpeed, cLevel.GuyMaxSpeed));
 
-                        Rectangle deleteRect = new Rectangle((int)position.X, (int)position.Y, sSize.X, sSize.Y);
+                        Rectangle spawnRect = new Rectangle((int)position.X, (int)position.Y, sSize.X, sSize.Y);
 
                         foreach (Sprite s in spriteList)
                         {
@@ -721,7 +721,7 @@ namespace MathPanic.Sprites
 
                             // A new sprite that would overlap one already in its lane gets a speed
                             // 1 away from that sprite's speed, the same rule UpdateSprites uses.
-                            if (deleteRect.Intersects(s.collisionRect))
+                            if (spawnRect.Intersects(s.collisionRect))
                             {
                                 // fix the new sprite's speed
                                 if (s.GetSpeed.Y > 1f)

@@ -118,15 +118,15 @@ namespace MathPanic.Utils
         internal static void SaveHighScore(string playerName, int playerScore, int playerLevel)
         {
             // Reads the list from disk, changes it and writes it back.
-            HighScoreData GetHighScores = GameControl.LoadHighScores(GameControl.HighScoresFilename);
+            HighScoreData highScores = GameControl.LoadHighScores(GameControl.HighScoresFilename);
 
             int bumpToHere = -1;
             // start at first entry of highscore list (using "Count")
-            for (int i = 0; i < GetHighScores.Count; i++)
+            for (int i = 0; i < highScores.Count; i++)
             {
                 // Inserts at the first entry with a strictly lower score, so a tie does not
                 // displace. E.g. [50, 40, 30, 20, 10] with 35 goes at index 2.
-                if (playerScore > GetHighScores.Score[i])
+                if (playerScore > highScores.Score[i])
                 {
                     bumpToHere = i;
                     break;
@@ -141,21 +141,21 @@ namespace MathPanic.Utils
             {
                 // Works bottom-up so each entry is copied before it is overwritten. The last entry
                 // falls off.
-                for (int i = GetHighScores.Count - 1; i > bumpToHere; i--)
+                for (int i = highScores.Count - 1; i > bumpToHere; i--)
                 {
                     // bump!
-                    GetHighScores.PlayerName[i] = GetHighScores.PlayerName[i - 1];
-                    GetHighScores.Score[i] = GetHighScores.Score[i - 1];
-                    GetHighScores.Level[i] = GetHighScores.Level[i - 1];
+                    highScores.PlayerName[i] = highScores.PlayerName[i - 1];
+                    highScores.Score[i] = highScores.Score[i - 1];
+                    highScores.Level[i] = highScores.Level[i - 1];
                 }
 
                 // insert new value and save
-                GetHighScores.PlayerName[bumpToHere] = playerName;
-                GetHighScores.Score[bumpToHere] = playerScore;
+                highScores.PlayerName[bumpToHere] = playerName;
+                highScores.Score[bumpToHere] = playerScore;
                 // Stored one above the level passed in, e.g. 3 is saved as 4.
-                GetHighScores.Level[bumpToHere] = playerLevel + 1;
+                highScores.Level[bumpToHere] = playerLevel + 1;
                 // Written only when the score made the list.
-                GameControl.SaveHighScores(GetHighScores, GameControl.HighScoresFilename);
+                GameControl.SaveHighScores(highScores, GameControl.HighScoresFilename);
             }
 
         }
