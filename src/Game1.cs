@@ -237,7 +237,7 @@ namespace MathPanic
             {
                 case GameState.Start:
                     // scan all players for the one pressing Start
-                    for (PlayerIndex player = PlayerIndex.One; (int)player <= (int)PlayerIndex.Four; player++)
+                    for (PlayerIndex player = PlayerIndex.One; player <= PlayerIndex.Four; player++)
                     {
                         // All four pads are scanned every frame. If several press Start at once,
                         // the highest index wins because it is assigned last.

@@ -498,10 +498,9 @@ namespace MathPanic.Sprites
             player.Draw(gameTime, spriteBatch);
 
             // some math text
-            string yVal = String.Empty;
             // The problem is drawn with a layer depth of 1.0, and with FrontToBack sorting that
             // puts it in front.
-            spriteBatch.DrawString(mathFont, "Solve: " + num1 + mathOp + num2 + " = " + "? " + yVal,
+            spriteBatch.DrawString(mathFont, "Solve: " + num1 + mathOp + num2 + " = ? ",
                 new Vector2(gameOffsetX, gameOffsetY + fallingGuyWidth), Color.DarkBlue, 0.0f,
                 Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);
 
