@@ -501,7 +501,7 @@ namespace MathPanic.Sprites
             // The problem is drawn with a layer depth of 1.0, and with FrontToBack sorting that
             // puts it in front.
             spriteBatch.DrawString(mathFont, "Solve: " + num1 + mathOp + num2 + " = ? ",
-                new Vector2(gameOffsetX, gameOffsetY + fallingGuyWidth), Color.DarkBlue, 0.0f,
+                new Vector2(gameOffsetX, gameOffsetY + 105), Color.DarkBlue, 0.0f,
                 Vector2.Zero, 1.0f, SpriteEffects.None, 1.0f);
 
             string pausedText = " * PAUSED * "; 
@@ -751,7 +751,7 @@ namespace MathPanic.Sprites
 
                         spriteList.Add(new FallingSprite(Game.Content.Load<Texture2D>("Images\\guySpriteSheet"),
                                             position, new Point(fallingGuyWidth, fallingGuyHeight), 10, new Point(0, 0),
-                                            new Point(4, 1), speed, MaxLevels, "yow", 
+                                            new Point(4, 1), speed, 100, "yow", 
                                             automatedSpritePointValue, newAnswer) { GridPosition = randomLane} );
                     }
                 }
@@ -766,7 +766,7 @@ namespace MathPanic.Sprites
         public Vector2 GetPlayerPosition() { return player.GetPosition; }
 
         /// <summary>
-        /// Every nextSpawnTimeChange ms the spawn window shrinks, first by MaxLevels (100) ms a
+        /// Every nextSpawnTimeChange ms the spawn window shrinks, first by 100 ms a
         /// step and by 10 ms a step once the maximum is 1000 or below; it stops once the maximum
         /// reaches 500. The minimum stops at 0, so no spawn delay is negative.
         /// </summary>
@@ -784,8 +784,8 @@ namespace MathPanic.Sprites
                     
                     if(enemySpawnMaxMilliseconds > 1000) 
                     {
-                        enemySpawnMaxMilliseconds -= MaxLevels;
-                        enemySpawnMinMilliseconds = Math.Max(0, enemySpawnMinMilliseconds - MaxLevels);
+                        enemySpawnMaxMilliseconds -= 100;
+                        enemySpawnMinMilliseconds = Math.Max(0, enemySpawnMinMilliseconds - 100);
                     }
                     else
                     {
