@@ -13,7 +13,7 @@ using MathPanic.Utils;
 namespace MathPanic.Tests
 {
     /// <summary>
-    /// The jobs of the game, played through Game1 and its sprite manager as the game joins them.
+    /// What the game offers, played through Game1 and its sprite manager as the game joins them.
     /// </summary>
     public class GameTests
     {

@@ -10,7 +10,7 @@ using MathPanic.Utils;
 namespace MathPanic.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: challenge presets, the high-score list and the sprites.
+    /// The rules the game rests on: challenge presets, the high-score list and the sprites.
     /// </summary>
     public class RulesTests
     {
